@@ -137,7 +137,6 @@ public static class YouTubeLoginHelper
     {
         private readonly WebView2 _webView;
         private readonly string _userDataFolder;
-        private TaskCompletionSource<bool>? _initTcs;
 
         public CookieCheckForm(string userDataFolder)
         {
@@ -157,8 +156,6 @@ public static class YouTubeLoginHelper
 
         public async Task<bool> CheckLoginAsync()
         {
-            _initTcs = new TaskCompletionSource<bool>();
-
             // Show form for WebView2 initialization
             Show();
 
